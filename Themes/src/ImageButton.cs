@@ -1,4 +1,4 @@
-namespace DotCamViewer
+namespace Themes
 {
     using System.ComponentModel;
     using System.Windows;

@@ -5,7 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace DotCamViewer;
+namespace Themes;
 
 /// <summary>
 /// Toggle button that fills the named template parts with an image and a label, with an optional

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace DotCamViewer;
+namespace Themes;
 
 /// <summary>
 /// Radio button that fills the named template parts with an image and a label, with an optional
