@@ -15,7 +15,7 @@ namespace DotCamViewer
     using ArchiveManager;
     using Common;
     using HidManager;
-    using MiviNix.WritingPad;
+    using TouchFusion.WritingPad;
     using VideoCapture;
 
     public partial class MainWindow : Window, INotifyPropertyChanged
