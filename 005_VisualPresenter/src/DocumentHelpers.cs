@@ -62,7 +62,9 @@ namespace VisualPresenter
             pdfPage.Orientation = landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
             using (var bitmap = BitmapSourceHelper.BitmapFromSource(bitmapSource, false))
             {
-                using (var image = XImage.FromGdiPlusImage(bitmap))
+                var png = new MemoryStream();
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                using (var image = XImage.FromStream(png))
                 {
                     using (var gfx = XGraphics.FromPdfPage(pdfPage))
                     {
@@ -93,8 +95,8 @@ namespace VisualPresenter
                             }
                         }
 
-                        // Position and size are truncated to whole points by the Rectangle cast.
-                        gfx.DrawImage(image, new System.Drawing.Rectangle((int)((pdfPage.Width.Point - width) / 2), 
+                        // Position and size are truncated to whole points by the int casts.
+                        gfx.DrawImage(image, new XRect((int)((pdfPage.Width.Point - width) / 2), 
                             (int)((pdfPage.Height.Point - height) / 2), (int)width, (int)height));
                     }
                 }
