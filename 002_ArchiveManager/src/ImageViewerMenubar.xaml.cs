@@ -16,6 +16,9 @@ namespace ArchiveManager
     /// </summary>
     public partial class ImageViewerMenubar : UserControl
     {
+        // The marker: a broad, half-transparent pen.
+        private readonly PenConfig _markerConfig = new PenConfig { PenThickness = 20, PenColor = Color.FromArgb(128, 255, 255, 0) };
+
         public PlacementMode SubmenuPlacement { get; set; }
         public double SubmenuPlacementOffset { get; set; }
 
@@ -37,6 +40,17 @@ namespace ArchiveManager
         {
             Submenu.CloseAny();
             menuLayout.RenderTransform.BeginAnimation(TranslateTransform.YProperty, RenderAnimator(0));
+        }
+
+        private void PenSelector_Checked(object sender, RoutedEventArgs e)
+        {
+            // A null config takes the pad's selected pen.
+            ((WritingPadController)DataContext).CurrentDrawingContext = new DrawingModeContext(DrawingMode.Pen, null);
+        }
+
+        private void MarkerSelector_Checked(object sender, RoutedEventArgs e)
+        {
+            ((WritingPadController)DataContext).CurrentDrawingContext = new DrawingModeContext(DrawingMode.Pen, _markerConfig);
         }
 
         private DoubleAnimation RenderAnimator(double to, Action onCompleted = null)
