@@ -654,6 +654,7 @@ namespace Annotator
 
         private void OpenPopup(DrawingMenuItem item)
         {
+            settingsPopup.DataContext = item;
             settingsPopup.IsOpen = true;
             colorPicker.SetConfig(item.Config, item.DrawingMode);
         }

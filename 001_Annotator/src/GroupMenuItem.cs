@@ -43,7 +43,7 @@ namespace Annotator
         /// <summary>
         /// Selects the first sub-item, so subMenus must hold at least one element.
         /// </summary>
-        public GroupMenuItem(BaseMenuItem[] subMenus)
+        public GroupMenuItem(params BaseMenuItem[] subMenus)
         {
             SubMenus = subMenus;
             Array.ForEach(SubMenus, x => x.Parent = this);
