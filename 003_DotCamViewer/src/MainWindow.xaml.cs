@@ -284,6 +284,45 @@ namespace DotCamViewer
             }
         }
 
+        /// <summary>
+        /// The parameter is the DrawingMode; the pad takes its selected preset for that mode.
+        /// </summary>
+        public ICommand DrawingModeCommand
+        {
+            get
+            {
+                return new RelayCommand(p => DrawingController.CurrentDrawingContext = new DrawingModeContext((DrawingMode)p, null));
+            }
+        }
+
+        /// <summary>
+        /// Shows the settings on a copy of the config. Saving publishes and writes the copy, then
+        /// restarts the camera at its resolution; Cancel (null) only hides the view.
+        /// </summary>
+        public ICommand SettingsCommand
+        {
+            get
+            {
+                return new RelayCommand(
+                    p =>
+                    {
+                        settingsView.LoadConfig(ConfigManager.Config.Clone(), Camera, config =>
+                        {
+                            settingsView.Visibility = Visibility.Collapsed;
+                            if (config != null)
+                            {
+                                ConfigManager.ReConfig(config);
+                                config.Save();
+                                IsZoomEnabled = config.EnableZoom;
+                                RestartCamera(config.Resolution);
+                            }
+                        });
+                        settingsView.Visibility = Visibility.Visible;
+                    },
+                    p => _camera != null);
+            }
+        }
+
         public VideoCamera Camera
         {
             get { return _camera; }
@@ -405,6 +444,7 @@ namespace DotCamViewer
                 _drawingController.SelectedText
             };
             ConfigManager.Config.Save();
+            ZoomController.Cleanup();
 
             base.OnClosing(e);
         }
