@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Threading;
+using VisualPresenter;
+using Xunit;
+
+namespace Presenter.Tests
+{
+    public class MotionDetectorTests
+    {
+        static Bitmap Frame(Color background, Rectangle changed)
+        {
+            var bitmap = new Bitmap(64, 48, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(background);
+                g.FillRectangle(Brushes.White, changed);
+            }
+            return bitmap;
+        }
+
+        [Fact]
+        public void Reports_a_frame_that_differs_from_the_one_before_by_more_than_a_tenth()
+        {
+            var detector = new MotionDetector();
+            int calls = 0;
+            using (var still = Frame(Color.Black, Rectangle.Empty))
+            using (var moved = Frame(Color.Black, new Rectangle(0, 0, 32, 48)))
+            {
+                detector.Detect(still, () => calls++);
+                detector.Detect(still, () => calls++);
+                Assert.Equal(0, calls);
+
+                detector.Detect(moved, () => calls++);
+                Assert.Equal(1, calls);
+
+                // After a report the next frame only seeds the comparison again.
+                detector.Detect(moved, () => calls++);
+                detector.Detect(moved, () => calls++);
+                Assert.Equal(1, calls);
+            }
+        }
+
+        [Fact]
+        public void Ignores_a_change_of_less_than_a_tenth_of_the_frame()
+        {
+            var detector = new MotionDetector();
+            int calls = 0;
+            using (var still = Frame(Color.Black, Rectangle.Empty))
+            using (var small = Frame(Color.Black, new Rectangle(10, 10, 12, 12)))
+            {
+                detector.Detect(still, () => calls++);
+                detector.Detect(small, () => calls++);
+                Assert.Equal(0, calls);
+            }
+        }
+    }
+
+    public class TimerTriggerTests
+    {
+        [Fact]
+        public void Fires_after_its_interval_counts_and_stops_itself_after_the_maximum()
+        {
+            var frame = new DispatcherFrame();
+            int fired = 0, stopped = 0;
+            var watch = Stopwatch.StartNew();
+            var trigger = new TimerTrigger(TimeSpan.FromSeconds(1), 2, () => { stopped++; frame.Continue = false; });
+            var guard = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
+            guard.Tick += (s, e) => frame.Continue = false;
+            guard.Start();
+
+            trigger.Start(() => fired++);
+            Assert.Equal(TriggerState.Countingdown, trigger.State);
+            Dispatcher.PushFrame(frame);
+            guard.Stop();
+
+            Assert.Equal(2, fired);
+            Assert.Equal(2, trigger.Counter);
+            Assert.Equal(1, stopped);
+            // One second interval: each firing waits for the tick after the countdown reached 0.
+            Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(3.5), watch.Elapsed.ToString());
+        }
+    }
+}
