@@ -81,5 +81,33 @@ namespace Presenter.Tests
             // One second interval: each firing waits for the tick after the countdown reached 0.
             Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(3.5), watch.Elapsed.ToString());
         }
+
+        [Fact]
+        public void Pause_holds_the_countdown_and_resume_carries_on()
+        {
+            int fired = 0, stopped = 0;
+            var trigger = new TimerTrigger(TimeSpan.FromSeconds(1), 1, () => stopped++);
+            trigger.Start(() => fired++);
+            trigger.Pause();
+            RunDispatcher(TimeSpan.FromSeconds(2.5), () => false);
+            Assert.Equal(0, fired);
+            Assert.Equal(1, trigger.Tick);
+
+            trigger.Resume();
+            RunDispatcher(TimeSpan.FromSeconds(10), () => stopped > 0);
+            Assert.Equal(1, fired);
+            Assert.Equal(1, stopped);
+        }
+
+        static void RunDispatcher(TimeSpan limit, Func<bool> done)
+        {
+            var frame = new DispatcherFrame();
+            var watch = Stopwatch.StartNew();
+            var poll = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            poll.Tick += (s, e) => frame.Continue = !done() && watch.Elapsed < limit;
+            poll.Start();
+            Dispatcher.PushFrame(frame);
+            poll.Stop();
+        }
     }
 }
