@@ -185,12 +185,16 @@ namespace VisualPresenter
 
         protected override void OnClosing(CancelEventArgs e)
         {
+            // The window stays open when the whiteboard's writing is not to be lost.
+            if (_whiteboard != null && !_whiteboard.Close())
+            {
+                e.Cancel = true;
+                return;
+            }
             if (_screenRecorder != null)
                 StopScreenRecording();
             StopCamera();
             ZoomController.Cleanup();
-            if (_whiteboard != null)
-                _whiteboard.Close();
 
             ConfigManager.Config.DrawingConfigs = _drawingConfigs;
             ConfigManager.Config.Save();
