@@ -104,8 +104,9 @@ namespace TouchFusion.WritingPad
 
         /// <summary>
         /// Set by the controller from the drawing context (a shape config is Rectangle or
-        /// Ellipse); not stored, as it has no public setter.
+        /// Ellipse); not stored (XmlSerializer refuses a property without a public setter).
         /// </summary>
+        [XmlIgnore]
         public DrawingMode DrawingMode { get; internal set; }
 
         /// <summary>
