@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Threading;
 
 namespace ZOOM_SDK_DOTNET_WRAP
 {
@@ -174,7 +175,7 @@ namespace ZOOM_SDK_DOTNET_WRAP
         public SDKError LogOut()
         {
             userName = null;
-            meetings = null;
+            // The list stays in place, so a meeting dialog still open after Logout does not fail.
             return SDKError.SDKERR_SUCCESS;
         }
 
@@ -187,7 +188,12 @@ namespace ZOOM_SDK_DOTNET_WRAP
         private SDKError Enter()
         {
             inMeeting = true;
-            onMeetingStatusChanged?.Invoke(MeetingStatus.Meeting_Status_InMeeting, 0);
+            // Reported once the call has returned, as the SDK does: 005 sets isHost after Start/Join.
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+            {
+                if (inMeeting)
+                    onMeetingStatusChanged?.Invoke(MeetingStatus.Meeting_Status_InMeeting, 0);
+            }));
             return SDKError.SDKERR_SUCCESS;
         }
 
@@ -224,15 +230,15 @@ namespace ZOOM_SDK_DOTNET_WRAP
 
         public IMeetingItemInfoDotNetWrap GetMeetingItem(ulong meetingUniqueId) => meetings.FirstOrDefault(m => m.Id == meetingUniqueId);
 
-        // A scheduled meeting starts at the next full hour (UTC).
+        // A scheduled meeting starts at the next full hour, in local time (005 compares it with DateTime.Now).
         public SDKError ScheduleMeeting(WndPosition position)
         {
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now;
             ZoomMeetingItem item = new ZoomMeetingItem
             {
                 Id = NewMeetingId(),
                 Topic = userName + "'s Meeting " + meetings.Count,
-                StartTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0, DateTimeKind.Utc).AddHours(1),
+                StartTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0, DateTimeKind.Local).AddHours(1),
             };
             meetings.Add(item);
             onScheduleOrEditMeeting?.Invoke(PreMeetingAPIResult.PMAPI_SUCCESS, item.Id);
