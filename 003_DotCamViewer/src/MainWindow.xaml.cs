@@ -319,7 +319,7 @@ namespace DotCamViewer
                         });
                         settingsView.Visibility = Visibility.Visible;
                     },
-                    p => _camera != null);
+                    p => _camera != null && !_isRecording && !_isScreenRecording);
             }
         }
 
@@ -578,7 +578,7 @@ namespace DotCamViewer
         private void StartScreenRecording()
         {
             _screenRecorder = new ScreenRecorder();
-            if (_screenRecorder.Start("c:\\temp\\test.wmv", VideoFileFormat.Wmv, 15, 3, null))
+            if (_screenRecorder.Start(ConfigManager.GetNextFileName(FileCategory.Video, "wmv"), VideoFileFormat.Wmv, 15, 3, null))
             {
                 _isScreenRecording = true;
                 return;
