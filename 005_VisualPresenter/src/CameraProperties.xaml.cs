@@ -66,9 +66,9 @@ namespace VisualPresenter
             saturation.ValueChanged += (s, e) => _hidController.SetSaturation((int)saturation.Value);
 
             focusSwitch.Checked += (s, e) => _hidController.SetFocus(HidManager.HidAutoFocusMode.Auto, 0);
-            focusSwitch.Unchecked += (s, e) => _hidController.SetFocus(HidManager.HidAutoFocusMode.Manaul, 0);
+            focusSwitch.Unchecked += (s, e) => _hidController.SetFocus(HidManager.HidAutoFocusMode.Manaul, (int)focus.Value);
             // Moving a manual slider switches that setting to manual mode and clears its auto
-            // switch, which fires Unchecked and sends one more manual command with value 0.
+            // switch, which fires Unchecked and sends the slider's value once more.
             focus.ValueChanged += (s, e) =>
             {
                 // The value is also written to the working clone, so later edits in this control
@@ -78,7 +78,7 @@ namespace VisualPresenter
             };
 
             exposureSwitch.Checked += (s, e) => _hidController.SetExposure(HidManager.HidAutoExposureMode.Auto, 0);
-            exposureSwitch.Unchecked += (s, e) => _hidController.SetExposure(HidManager.HidAutoExposureMode.Manaul, 0);
+            exposureSwitch.Unchecked += (s, e) => _hidController.SetExposure(HidManager.HidAutoExposureMode.Manaul, (int)exposure.Value);
             exposure.ValueChanged += (s, e) =>
             {
                 _hidController.SetExposure(HidManager.HidAutoExposureMode.Manaul, _config.ExposureValue = (int)exposure.Value);
@@ -86,7 +86,7 @@ namespace VisualPresenter
             };
 
             wbSwitch.Checked += (s, e) => _hidController.SetWhiteBalance(HidManager.HidAutoWhiteBalanceMode.Auto, 0);
-            wbSwitch.Unchecked += (s, e) => _hidController.SetWhiteBalance(HidManager.HidAutoWhiteBalanceMode.Manaul, 0);
+            wbSwitch.Unchecked += (s, e) => _hidController.SetWhiteBalance(HidManager.HidAutoWhiteBalanceMode.Manaul, (int)wb.Value);
             wb.ValueChanged += (s, e) =>
             {
                 _hidController.SetWhiteBalance(HidManager.HidAutoWhiteBalanceMode.Manaul, _config.WhiteBalanceValue = (int)wb.Value);
