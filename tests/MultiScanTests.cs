@@ -63,22 +63,24 @@ namespace Presenter.Tests
         public void Fires_after_its_interval_counts_and_stops_itself_after_the_maximum()
         {
             var frame = new DispatcherFrame();
-            int fired = 0, stopped = 0;
+            int stopped = 0;
+            var ticksAtFiring = new System.Collections.Generic.List<int>();
             var watch = Stopwatch.StartNew();
-            var trigger = new TimerTrigger(TimeSpan.FromSeconds(1), 2, () => { stopped++; frame.Continue = false; });
+            TimerTrigger trigger = null;
+            trigger = new TimerTrigger(TimeSpan.FromSeconds(2), 2, () => { stopped++; frame.Continue = false; });
             var guard = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
             guard.Tick += (s, e) => frame.Continue = false;
             guard.Start();
 
-            trigger.Start(() => fired++);
+            trigger.Start(() => ticksAtFiring.Add(trigger.Tick));
             Assert.Equal(TriggerState.Countingdown, trigger.State);
             Dispatcher.PushFrame(frame);
             guard.Stop();
 
-            Assert.Equal(2, fired);
+            // Each firing comes when the two-second countdown reaches 0, not a tick later.
+            Assert.Equal(new[] { 0, 0 }, ticksAtFiring);
             Assert.Equal(2, trigger.Counter);
             Assert.Equal(1, stopped);
-            // One second interval: each firing waits for the tick after the countdown reached 0.
             Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(3.5), watch.Elapsed.ToString());
         }
 

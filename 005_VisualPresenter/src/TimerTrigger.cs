@@ -28,9 +28,9 @@ namespace VisualPresenter
 			};
 			_timer.Tick += (s, e) =>
 			{
-				// Uses post-decrement: the action fires on the tick where Tick was already 0. An
-				// interval of 5 s therefore fires after 6 ticks of one second.
-				if (Tick-- == 0)
+				// The action fires when the countdown reaches 0: every 5 ticks of one second for an
+				// interval of 5 s.
+				if (--Tick <= 0)
 				{
 					onTriggered();
 					// After _maxCount firings the timer stops and the onStopped callback runs.
