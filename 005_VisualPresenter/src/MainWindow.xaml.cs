@@ -223,6 +223,7 @@ namespace VisualPresenter
 
             _hidController = new HidController();
             await _hidController.OpenAsync(device.Vid, device.Pid, OnDeviceButtonChanged);
+            await _hidController.SetConfigAsync(ConfigManager.Config.CameraConfig);
 
             var format = device.SelectPreferredFormat(ConfigManager.Config.Resolution, StreamType.Preview, ConfigManager.Config.FPS);
             var camera = new VideoCamera();
