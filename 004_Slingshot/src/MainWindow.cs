@@ -327,21 +327,18 @@ namespace Slingshot
 				// moved into it before clamping to the source bounds.
 				topLeft = RotatePoint(new Size(videoSurface.Width, videoSurface.Height),
 					topLeft, (videoSurface.LayoutTransform as RotateTransform).Angle);
-				// Corners are clamped to the bitmap because the mask may reach past the video; an
-				// out-of-range Int32Rect would make CroppedBitmap throw.
-				topLeft.X = Math.Max(topLeft.X, 0);
-				topLeft.Y = Math.Max(topLeft.Y, 0);
 
 				var bottomRight = clipMask.TranslatePoint(
 					clipMask.ClipRegion.Location + new Vector(clipMask.ClipRegion.Width, clipMask.ClipRegion.Height), videoSurface);
 				bottomRight = RotatePoint(new Size(videoSurface.Width, videoSurface.Height),
 					bottomRight, (videoSurface.LayoutTransform as RotateTransform).Angle);
-				bottomRight.X = Math.Min(bottomRight.X, source.Width);
-				bottomRight.Y = Math.Min(bottomRight.Y, source.Height);
 
 				// The Rect constructor from two points normalizes order, so corners swapped by
 				// rotation still give a positive width and height.
 				var rect = new Rect(topLeft, bottomRight);
+				// Clamped to the bitmap once the corners are in order, because the mask may reach
+				// past the video; an out-of-range Int32Rect would make CroppedBitmap throw.
+				rect.Intersect(new Rect(0, 0, source.Width, source.Height));
 				// Truncating to int can drop up to one pixel on each edge; a zero-size region
 				// after clamping would make CroppedBitmap fail.
 				source = new CroppedBitmap(source, new Int32Rect((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height));
