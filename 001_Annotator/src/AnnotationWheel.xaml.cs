@@ -609,7 +609,7 @@ namespace Annotator
         {
             if (_subPanel != null
                 && _subPanelOpened
-                && !_subPanel.IsMouseOver)
+                && !_subPanel.AreAnyTouchesOver)
             {
                 CloseSubMenu();
             }
