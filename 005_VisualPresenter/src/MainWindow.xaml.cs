@@ -313,7 +313,8 @@ namespace VisualPresenter
             var fileName = ConfigManager.GetNextFileName(FileCategory.Video, config.VideoFormat == 0 ? "wmv" : "mp4");
             // Time lapse plays back faster than it was recorded, slow motion slower.
             var speed = type == RecordingType.TimeLapse ? 10 : type == RecordingType.SlowMotion ? 0.5 : 1;
-            if (!_camera.StarRecording(fileName, (VideoFileFormat)config.VideoFormat, speed, config.VideoQuality, 1000 / config.FPS, config.FPS, FindAudioDevice(), drawingCanvas, null))
+            if (!_camera.StarRecording(fileName, (VideoFileFormat)config.VideoFormat, speed, config.VideoQuality, 1000 / config.FPS, config.FPS, FindAudioDevice(), drawingCanvas,
+                drawingCanvas.GetRenderTransform(new Size(_camera.Format.Width, _camera.Format.Height))))
             {
                 MessageBox.Show("Failed to start video recording.");
                 return;
