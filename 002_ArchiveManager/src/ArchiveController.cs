@@ -84,8 +84,7 @@ namespace ArchiveManager
                 return;
             }
 
-            // Loaded at once so the archive file is not kept open.
-            BitmapSource image = BitmapFrame.Create(new Uri(file.FullName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            BitmapSource image = BitmapSourceHelper.LoadImageFile(file.FullName);
             ViewerController.AddImage(image, new Point(0, 0), ImageElement.DefaultImageSize(image));
         }
     }
