@@ -11,7 +11,7 @@ namespace Presenter.Tests
     {
         static Bitmap Frame(Color background, Rectangle changed)
         {
-            var bitmap = new Bitmap(64, 48, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            var bitmap = new Bitmap(64, 48, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             using (var g = Graphics.FromImage(bitmap))
             {
                 g.Clear(background);
@@ -26,7 +26,8 @@ namespace Presenter.Tests
             var detector = new MotionDetector();
             int calls = 0;
             using (var still = Frame(Color.Black, Rectangle.Empty))
-            using (var moved = Frame(Color.Black, new Rectangle(0, 0, 32, 48)))
+            // The right quarter changes: a pixel step other than the frame's 4 bytes never reaches it.
+            using (var moved = Frame(Color.Black, new Rectangle(48, 0, 16, 48)))
             {
                 detector.Detect(still, () => calls++);
                 detector.Detect(still, () => calls++);
