@@ -193,6 +193,8 @@ namespace VisualPresenter
             }
             if (_screenRecorder != null)
                 StopScreenRecording();
+            // The PiP window stores its place as it closes, so it closes before the save.
+            CloseSecondCamera();
             StopCamera();
             ZoomController.Cleanup();
 
@@ -323,8 +325,9 @@ namespace VisualPresenter
             _isRecording = true;
             recordButton.Content = Res.Button_Stop;
 
-            // Time lapse and slow motion record for the total duration chosen.
-            if (type != RecordingType.Normal)
+            // Time lapse and slow motion record for the total duration chosen; a duration of zero
+            // records until Stop, as a normal recording does.
+            if (type != RecordingType.Normal && recordingDuration.Value > TimeSpan.Zero)
             {
                 _recordingTimer = new DispatcherTimer { Interval = recordingDuration.Value };
                 _recordingTimer.Tick += (s, e) => StopRecording();
@@ -366,6 +369,7 @@ namespace VisualPresenter
                 return;
             }
 
+            recordButton.Content = Res.Button_Stop;
             WindowState = WindowState.Minimized;
             // Not owned by this window, which would hide it while minimised.
             _desktopBar = new DesktopBar();
@@ -378,6 +382,7 @@ namespace VisualPresenter
             _screenRecorder = null;
             _desktopBar.Close();
             _desktopBar = null;
+            recordButton.Content = Res.Button_Start;
             RefreshArchive();
         }
 
@@ -479,6 +484,11 @@ namespace VisualPresenter
             if (_isRecording)
             {
                 StopRecording();
+                return;
+            }
+            if (_screenRecorder != null)
+            {
+                StopScreenRecording();
                 return;
             }
 
