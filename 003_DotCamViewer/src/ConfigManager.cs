@@ -51,10 +51,13 @@ namespace DotCamViewer
 
     /// <summary>
     /// Rebuilds the generators from the new folders and prefixes before the config is published.
-    /// ArchiveRoot is not recomputed and nothing is saved.
+    /// A chosen archive folder that exists becomes ArchiveRoot unless the environment variable
+    /// sets it; nothing is saved.
     /// </summary>
     public static void ReConfig(AppConfig config)
     {
+      if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("QuadeRiaLibPath")) && Directory.Exists(config.CustomArchiveRoot))
+        ConfigManager.ArchiveRoot = config.CustomArchiveRoot;
       ConfigManager.Initialize(config);
       ConfigManager.Config = config;
     }

@@ -297,7 +297,7 @@ namespace DotCamViewer
 
         /// <summary>
         /// Shows the settings on a copy of the config. Saving publishes and writes the copy, then
-        /// restarts the camera at its resolution; Cancel (null) only hides the view.
+        /// restarts the camera when the resolution changed; Cancel (null) only hides the view.
         /// </summary>
         public ICommand SettingsCommand
         {
@@ -311,10 +311,13 @@ namespace DotCamViewer
                             settingsView.Visibility = Visibility.Collapsed;
                             if (config != null)
                             {
+                                bool resolutionChanged = config.Resolution != ConfigManager.Config.Resolution;
                                 ConfigManager.ReConfig(config);
                                 config.Save();
                                 IsZoomEnabled = config.EnableZoom;
-                                RestartCamera(config.Resolution);
+                                ArchiveController = new ArchiveController(ConfigManager.ArchiveRoot);
+                                if (resolutionChanged)
+                                    RestartCamera(config.Resolution);
                             }
                         });
                         settingsView.Visibility = Visibility.Visible;

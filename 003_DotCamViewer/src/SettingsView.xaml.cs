@@ -119,8 +119,8 @@ namespace DotCamViewer
             config.VideoFormat = (wmvFormat.IsChecked ?? false) ? 0 : 1;
             config.VideoQuality = videoQuality.Items.Count - videoQuality.SelectedIndex;
             config.ImageFormat = ((string)extensionList.SelectedValue).ToLower();
-            // Null means the archive folder is still the default.
-            config.CustomArchiveRoot = archiveRoot.Text != ConfigManager.ArchiveRoot ? archiveRoot.Text : null;
+            // A folder left as it is keeps the stored choice (null means the default folder).
+            config.CustomArchiveRoot = archiveRoot.Text != ConfigManager.ArchiveRoot ? archiveRoot.Text : config.CustomArchiveRoot;
             config.Resolution = ResolutionMapping.First(y => y.Key == (string)resolutionList.SelectedItem).Value;
             config.RawImageScan = rawScan.IsChecked ?? false;
             config.EnableZoom = allowZoom.IsChecked.Value;

@@ -81,8 +81,10 @@ namespace VisualPresenter
 
         public static void ReConfig(AppConfig config)
         {
-            // Generators are rebuilt before Config is swapped. If Initialize throws, the previous
-            // Config is kept.
+            // A chosen archive folder that exists becomes the root, as in Load. Generators are
+            // rebuilt before Config is swapped. If Initialize throws, the previous Config is kept.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("QuadeRiaLibPath")) && Directory.Exists(config.CustomArchiveRoot))
+                ArchiveRoot = config.CustomArchiveRoot;
             Initialize(config);
             Config = config;
         }

@@ -119,8 +119,8 @@ namespace VisualPresenter
             config.VideoQuality = videoQuality.Items.Count - videoQuality.SelectedIndex;
             // 截图设置
             config.ImageFormat = ((string)extensionList.SelectedValue).ToLower();
-            // A path equal to the current archive root is saved as null.
-            config.CustomArchiveRoot = (archiveRoot.Text != ConfigManager.ArchiveRoot) ? archiveRoot.Text : null;
+            // A path equal to the current archive root keeps the stored choice.
+            config.CustomArchiveRoot = (archiveRoot.Text != ConfigManager.ArchiveRoot) ? archiveRoot.Text : config.CustomArchiveRoot;
 
             // Throws if no resolution is selected or the camera offers none of the mapped heights.
             config.Resolution = ResolutionMapping.First(y => y.Key == (string)resolutionList.SelectedItem).Value;
