@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
@@ -54,7 +55,14 @@ namespace VisualPresenter
             annotationWheel.DrawingCanvas = drawingCanvas;
 
             videoViewer.SetOrientation(RotateAngle, Flipped);
-            recordingType.ItemsSource = Enum.GetValues(typeof(RecordingType));
+            recordingType.ItemsSource = new Dictionary<RecordingType, string>
+            {
+                { RecordingType.Normal, RecordingType.Normal.ToString() },
+                { RecordingType.TimeLapse, Res.Toolbar_TimeLapse },
+                { RecordingType.SlowMotion, Res.Toolbar_SlowMotion },
+                { RecordingType.Screen, Res.Toolbar_ScreenRecord },
+                { RecordingType.ScreenWithPiP, Res.Toolbar_ScreenRecordPiP },
+            };
             recordingType.SelectedIndex = 0;
             ZoomController.MainController = this;
             ApplyConfig();
@@ -472,6 +480,23 @@ namespace VisualPresenter
             }
         }
 
+        /// <summary>
+        /// The crop's on/off choices show "On" or "Off" in their resource text.
+        /// </summary>
+        private void GridlinesButton_Click(object sender, RoutedEventArgs e)
+        {
+            var button = (ToggleButton)sender;
+            clipMask.ShowGridline(button.IsChecked == true);
+            button.Content = button.IsChecked == true ? Res.Switch_On : Res.Switch_Off;
+        }
+
+        private void FocusPointButton_Click(object sender, RoutedEventArgs e)
+        {
+            var button = (ToggleButton)sender;
+            clipMask.ShowFocusPoint(button.IsChecked == true);
+            button.Content = button.IsChecked == true ? Res.Switch_On : Res.Switch_Off;
+        }
+
         private void SubmenuButton_Click(object sender, RoutedEventArgs e)
         {
             var submenu = (Submenu)((FrameworkElement)sender).Tag;
@@ -492,7 +517,7 @@ namespace VisualPresenter
                 return;
             }
 
-            var type = (RecordingType)recordingType.SelectedItem;
+            var type = (RecordingType)recordingType.SelectedValue;
             if (type == RecordingType.Screen || type == RecordingType.ScreenWithPiP)
                 StartScreenRecording(type == RecordingType.ScreenWithPiP);
             else
@@ -535,7 +560,7 @@ namespace VisualPresenter
             if (_pipWindow != null)
                 CloseSecondCamera();
             else if (!OpenSecondCamera())
-                MessageBox.Show("Cannot find the secondary camera.");
+                MessageBox.Show(Res.Message_NoSecondCamera);
         }
 
         /// <summary>
