@@ -116,9 +116,12 @@ namespace VideoCapture
             IsHoverCam = IsQuadeRia = documentCamera;
             Background = background;
             AvailableFormats = new[] { new VideoFormat(640, 480, 30), new VideoFormat(1280, 720, 30), new VideoFormat(1920, 1080, 30) };
-            // Only the document camera can focus; neither can roll.
+            // Only the document camera can focus and roll; it rolls in quarter turns, in degrees.
             if (documentCamera)
+            {
                 Controls.Add(CameraControlProperty.Focus, new VideoPropertyValue(0, 1023, 1, 512, true));
+                Controls.Add(CameraControlProperty.Roll, new VideoPropertyValue(-180, 180, 90, 0, null));
+            }
         }
 
         public string DisplayName { get; }
