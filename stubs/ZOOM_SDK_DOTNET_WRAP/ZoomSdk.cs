@@ -1,6 +1,6 @@
 // Stands in for the Zoom meeting SDK's .NET wrapper (ZOOM_SDK_DOTNET_WRAP): sign-in, meeting, pre-meeting and
 // share services kept in memory, reporting back through the registered callbacks on the caller's thread.
-// Where the callers spell a member two ways, both spellings are the same member.
+// A member with two spellings is one member under both.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 namespace ZOOM_SDK_DOTNET_WRAP
 {
-    public enum SDKError { SDKERR_SUCCESS }
+    public enum SDKError { SDKERR_SUCCESS, SDKERR_INVALID_PARAMETER }
     public enum AuthResult { AUTHRET_SUCCESS }
     public enum LOGINSTATUS { LOGIN_SUCCESS, LOGIN_FAILED }
     public enum LoginType { LoginType_Email }
@@ -175,7 +175,7 @@ namespace ZOOM_SDK_DOTNET_WRAP
         public SDKError LogOut()
         {
             userName = null;
-            // The list stays in place, so a meeting dialog still open after Logout does not fail.
+            // The account's meeting list stays in place after Logout and still answers lookups.
             return SDKError.SDKERR_SUCCESS;
         }
 
@@ -183,12 +183,13 @@ namespace ZOOM_SDK_DOTNET_WRAP
         public string GetDisplayName() => userName;
 
         public SDKError Start(StartParam param) => Enter();
-        public SDKError Join(JoinParam param) => Enter();
+        // There is no meeting 0: joining it enters nothing and reports nothing.
+        public SDKError Join(JoinParam param) => param.normaluserJoin.meetingNumber == 0 ? SDKError.SDKERR_INVALID_PARAMETER : Enter();
 
         private SDKError Enter()
         {
             inMeeting = true;
-            // Reported once the call has returned, as the SDK does: 005 sets isHost after Start/Join.
+            // Reported from the dispatcher once the call has returned, not during it.
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 if (inMeeting)
@@ -230,7 +231,7 @@ namespace ZOOM_SDK_DOTNET_WRAP
 
         public IMeetingItemInfoDotNetWrap GetMeetingItem(ulong meetingUniqueId) => meetings.FirstOrDefault(m => m.Id == meetingUniqueId);
 
-        // A scheduled meeting starts at the next full hour, in local time (005 compares it with DateTime.Now).
+        // A scheduled meeting starts at the next full hour, in local time.
         public SDKError ScheduleMeeting(WndPosition position)
         {
             DateTime now = DateTime.Now;
