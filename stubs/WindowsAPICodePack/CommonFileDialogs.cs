@@ -1,5 +1,5 @@
 // Stands in for the Windows API Code Pack's common file dialogs (Microsoft.WindowsAPICodePack.Dialogs):
-// hands on to the framework's own dialogs, the WinForms folder browser and the Microsoft.Win32 file dialogs.
+// hands on to the framework's own dialogs, the WinForms folder browser and the Microsoft.Win32 save dialog.
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -25,6 +25,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         public Collection<string> Extensions { get; } = new Collection<string>();
     }
 
+    // Picks folders only.
     public class CommonOpenFileDialog
     {
         public string InitialDirectory { get; set; }
@@ -33,21 +34,13 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         public CommonFileDialogResult ShowDialog()
         {
-            if (IsFolderPicker)
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = InitialDirectory })
             {
-                using (var dialog = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = InitialDirectory })
-                {
-                    if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                        return CommonFileDialogResult.Cancel;
-                    FileName = dialog.SelectedPath;
-                    return CommonFileDialogResult.Ok;
-                }
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return CommonFileDialogResult.Cancel;
+                FileName = dialog.SelectedPath;
+                return CommonFileDialogResult.Ok;
             }
-            var open = new Microsoft.Win32.OpenFileDialog { InitialDirectory = InitialDirectory };
-            if (open.ShowDialog() != true)
-                return CommonFileDialogResult.Cancel;
-            FileName = open.FileName;
-            return CommonFileDialogResult.Ok;
         }
     }
 
