@@ -84,18 +84,18 @@ namespace Annotator
         }
         protected override bool InternalContinueDrawing(Point location)
         {
-            // _points holds up to three pending inputs; the first is a control point that has not
-            // been placed yet.
+            // _points holds the pending control point, which has not been placed yet, and the
+            // input after it.
             _points[_count++] = location;
-            if (_count == 3)
+            if (_count == 2)
             {
                 // Example: inputs (0,0) and (4,2) add control (0,0) and end (2,1); (4,2) is then
                 // kept as the next control point.
-                _points[1] = new Point((_points[0].X + _points[2].X) / 2, (_points[0].Y + _points[2].Y) / 2);
+                _points[2] = new Point((_points[0].X + _points[1].X) / 2, (_points[0].Y + _points[1].Y) / 2);
                 PolyQuadraticBezierSegment polyline = (PolyQuadraticBezierSegment)_stroke.Figures[0].Segments[0];
                 polyline.Points.Add(_points[0]);
-                polyline.Points.Add(_points[1]);
-                _points[0] = _points[2];
+                polyline.Points.Add(_points[2]);
+                _points[0] = _points[1];
                 _count = 1;
                 return true;
             }

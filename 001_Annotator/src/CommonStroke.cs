@@ -74,19 +74,21 @@ namespace Annotator
 
         public bool HitTest(Point location)
         {
-            // The cheap bounds check comes first, so the costly stroke test runs only near the
-            // stroke.
-            return _stroke.Bounds.Contains(location) && _stroke.StrokeContains(_pen, location);
+            // The cheap bounds check, pen width included, comes first, so the costly stroke test
+            // runs only near the stroke.
+            return GetBounds().Contains(location) && _stroke.StrokeContains(_pen, location);
         }
 
         public bool IntersectWith(Geometry lasso, out Rect bounds)
         {
             bounds = _stroke.Bounds;
-            // A single click leaves a nearly zero-size figure, where a geometric intersection may
-            // find nothing; the start point is tested against the lasso bounds instead.
+            // A single click or a straight line leaves a figure with no area, where a geometric
+            // intersection may find nothing; the start point is tested against the lasso bounds
+            // and the stroke widened by its pen against the lasso instead.
             if (_stroke.Bounds.Width < 0.2 || _stroke.Bounds.Height < 0.2)
             {
-                return lasso.Bounds.Contains(_stroke.Figures[0].StartPoint);
+                return lasso.Bounds.Contains(_stroke.Figures[0].StartPoint)
+                    || Geometry.Combine(_stroke.GetWidenedPathGeometry(_pen), lasso, GeometryCombineMode.Intersect, null).Figures.Count > 0;
             }
             return Geometry.Combine(_stroke, lasso, GeometryCombineMode.Intersect, null).Figures.Count > 0;
         }

@@ -467,7 +467,10 @@ namespace Annotator
                 var location = e.GetTouchPoint(this).Position;
                 var metadata = _multiTouch[e.TouchDevice.Id];
                 var currentTool = metadata.Tool;
-                if (currentTool == null && (location - metadata.Origin).Length > 5)
+                // With more than one touch only drawing tools are allowed, so no select tool is
+                // made: making one would cancel the selection another finger is moving.
+                if (currentTool == null && (location - metadata.Origin).Length > 5
+                    && (_multiTouch.Count == 1 || DrawingMode != CanvasDrawingMode.Select))
                 {
                     var tool = this.SelectTool(metadata.Origin);
 

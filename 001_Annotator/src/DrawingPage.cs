@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Windows.Media;
@@ -70,7 +72,9 @@ namespace Annotator
 
         public static DrawingPage Deserialize(FileStream fileStream)
         {
-            var formatter = new BinaryFormatter();
+            // A page file may come from anyone, so only the drawing elements and the values they
+            // store may be read from it.
+            var formatter = new BinaryFormatter { Binder = new ElementBinder() };
             return new DrawingPage(new List<IDrawingElement>((IDrawingElement[])formatter.Deserialize(fileStream)));
         }
 
@@ -145,6 +149,25 @@ namespace Annotator
             if (action != null)
                 _undoList.Push(action);
             _redoList.Clear();
+        }
+
+        class ElementBinder : SerializationBinder
+        {
+            static readonly Type[] Allowed =
+            {
+                typeof(IDrawingElement), typeof(BezierStroke), typeof(CurveStroke), typeof(RectangleShape),
+                typeof(FilledRectangleShape), typeof(EllipseShape), typeof(FilledEllipseShape), typeof(LineShape),
+                typeof(ArrowShape), typeof(TextElement), typeof(ImageElement), typeof(VideoElement),
+                typeof(Point), typeof(Rect), typeof(Uri),
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Allowed.FirstOrDefault(x => x.FullName == typeName && x.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+                if (type == null)
+                    throw new SerializationException("Unexpected type in page file: " + typeName);
+                return type;
+            }
         }
     }
 }

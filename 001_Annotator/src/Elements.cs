@@ -112,8 +112,7 @@ namespace Annotator
         {
             if (_fill != null)
             {
-                Vector delta = location - _geometry.Center;
-                return Math.Abs(delta.X) <= _geometry.RadiusX && Math.Abs(delta.Y) <= _geometry.RadiusY;
+                return _geometry.FillContains(location);
             }
             else
             {
@@ -159,7 +158,7 @@ namespace Annotator
         { }
 
         protected EllipseShape(SerializationInfo info, StreamingContext context)
-            : base((Pen)XamlReader.Parse((string)info.GetValue("pen", typeof(string))), null, (Rect)info.GetValue("rect", typeof(Rect)))
+            : base((Pen)RectangleShape.ParseXaml((string)info.GetValue("pen", typeof(string))), null, (Rect)info.GetValue("rect", typeof(Rect)))
         { }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -183,7 +182,7 @@ namespace Annotator
         { }
 
         protected FilledEllipseShape(SerializationInfo info, StreamingContext context)
-            : base(null, (Brush)XamlReader.Parse((string)info.GetValue("fill", typeof(string))), (Rect)info.GetValue("rect", typeof(Rect)))
+            : base(null, (Brush)RectangleShape.ParseXaml((string)info.GetValue("fill", typeof(string))), (Rect)info.GetValue("rect", typeof(Rect)))
         { }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -220,7 +219,7 @@ namespace Annotator
         }
 
         protected LineShape(SerializationInfo info, StreamingContext context)
-            : this((Pen)XamlReader.Parse((string)info.GetValue("pen", typeof(string))), (Point)info.GetValue("start", typeof(Point)), (Point)info.GetValue("end", typeof(Point)))
+            : this((Pen)RectangleShape.ParseXaml((string)info.GetValue("pen", typeof(string))), (Point)info.GetValue("start", typeof(Point)), (Point)info.GetValue("end", typeof(Point)))
         { }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -337,7 +336,7 @@ namespace Annotator
         }
 
         protected ArrowShape(SerializationInfo info, StreamingContext context)
-            : this((Pen)XamlReader.Parse((string)info.GetValue("pen", typeof(string))), (Point)info.GetValue("start", typeof(Point)), (Point)info.GetValue("end", typeof(Point)))
+            : this((Pen)RectangleShape.ParseXaml((string)info.GetValue("pen", typeof(string))), (Point)info.GetValue("start", typeof(Point)), (Point)info.GetValue("end", typeof(Point)))
         { }
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -493,7 +492,7 @@ namespace Annotator
 
         public TextElement(SerializationInfo info, StreamingContext context)
             : this((string)info.GetValue("text", typeof(string)), (string)info.GetValue("font", typeof(string)), 
-            (double)info.GetValue("size", typeof(double)), (SolidColorBrush)XamlReader.Parse((string)info.GetValue("color", typeof(string))), 
+            (double)info.GetValue("size", typeof(double)), (SolidColorBrush)RectangleShape.ParseXaml((string)info.GetValue("color", typeof(string))), 
             (Point)info.GetValue("location", typeof(Point)), (double)info.GetValue("angle", typeof(double)))
         { }
 
@@ -558,7 +557,9 @@ namespace Annotator
         public void EndDrawing(Point location)
         {
             _location = location;
-            _bounds = _text.BuildGeometry(location).Bounds;
+            var textGeometry = _text.BuildGeometry(location);
+            textGeometry.Transform = new RotateTransform(_angle, _location.X, _location.Y);
+            _bounds = textGeometry.Bounds;
         }
 
         public bool IsEmpty()

@@ -43,7 +43,7 @@ namespace Annotator
             return new RectangleShape(_pen) { _geometry = geom };
         }
 
-        static object ParseXaml(string xaml)
+        internal static object ParseXaml(string xaml)
         {
             using (var reader = new System.Xaml.XamlXmlReader(new System.IO.StringReader(xaml), XamlReader.GetWpfSchemaContext()))
             {
