@@ -28,11 +28,13 @@ namespace DotCamViewer
         }
 
         /// <summary>
-        /// With WindowStyle None there is no title bar, so dragging the border moves the window.
+        /// With WindowStyle None there is no title bar, so dragging the border with the left button
+        /// moves the window.
         /// </summary>
         private void Border_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
     }
 }

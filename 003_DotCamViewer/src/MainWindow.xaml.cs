@@ -424,14 +424,20 @@ namespace DotCamViewer
         }
 
         /// <summary>
-        /// Stops the camera and HID device, then saves the writing pad presets in the pen, shape,
-        /// text order the constructor reads them back in.
+        /// Stops the cameras, any screen recording and the HID device, then saves the writing pad
+        /// presets in the pen, shape, text order the constructor reads them back in.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
             if (_camera != null)
             {
                 StopCamera();
+            }
+
+            StopAuxCamera();
+            if (_isScreenRecording)
+            {
+                StopScreenRecording();
             }
 
             if (_hidController != null)
@@ -611,8 +617,8 @@ namespace DotCamViewer
             cameraView.Visibility = Visibility.Visible;
 
             // Picks the first device whose display name differs from the document camera's. A
-            // device sharing that name is never chosen.
-            VideoDevice device = VideoDevice.FindAllDevices(null).FirstOrDefault(x => x.DisplayName != _camera.Device.DisplayName);
+            // device sharing that name is never chosen; with no document camera found, any is.
+            VideoDevice device = VideoDevice.FindAllDevices(null).FirstOrDefault(x => x.DisplayName != _videoDevice?.DisplayName);
             if (device != null)
             {
                 VideoFormat format = device.SelectPreferredFormat(480, StreamType.Preview, 30);

@@ -121,7 +121,11 @@ namespace DotCamViewer
             config.ImageFormat = ((string)extensionList.SelectedValue).ToLower();
             // A folder left as it is keeps the stored choice (null means the default folder).
             config.CustomArchiveRoot = archiveRoot.Text != ConfigManager.ArchiveRoot ? archiveRoot.Text : config.CustomArchiveRoot;
-            config.Resolution = ResolutionMapping.First(y => y.Key == (string)resolutionList.SelectedItem).Value;
+            // A stored height the camera does not offer selects nothing, and is kept.
+            if (resolutionList.SelectedItem != null)
+            {
+                config.Resolution = ResolutionMapping.First(y => y.Key == (string)resolutionList.SelectedItem).Value;
+            }
             config.RawImageScan = rawScan.IsChecked ?? false;
             config.EnableZoom = allowZoom.IsChecked.Value;
             if (cameraList.SelectedValue != null)

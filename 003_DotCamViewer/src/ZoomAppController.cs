@@ -31,6 +31,7 @@ namespace DotCamViewer
         private const string CredentialStoreTargetName = "DotCam Viewer/Zoom";
 
         private bool isInitialized;
+        private TaskCompletionSource<bool> authentication;
         private IAuthServiceDotNetWrap authService;
         private IMeetingServiceDotNetWrap meetingService;
         private IPreMeetingServiceDotNetWrap preMeetingService;
@@ -61,10 +62,10 @@ namespace DotCamViewer
 
         public void Cleanup()
         {
-            if (isInitialized)
+            if (authService != null)
             {
-                // The meeting is ended and the user signed out before the SDK is cleaned up. When
-                // the SDK was never initialized, nothing is done.
+                // The meeting is ended and the user signed out before the SDK is cleaned up, also
+                // when authentication failed. When the SDK was never initialized, nothing is done.
                 Logout();
                 CZoomSDKeDotNetWrap.Instance.CleanUp();
             }
@@ -310,44 +311,48 @@ namespace DotCamViewer
             };
             // The SDK runtime is loaded from a ZoomRuntime folder next to the executable.
             initParam.sdk_dll_path = AppDomain.CurrentDomain.BaseDirectory + @"ZoomRuntime\";
-            if (CZoomSDKeDotNetWrap.Instance.Initialize(initParam) == SDKError.SDKERR_SUCCESS)
+            // The SDK is initialized and its callbacks registered once; after a failed attempt only
+            // authentication is asked again.
+            if (authService != null || CZoomSDKeDotNetWrap.Instance.Initialize(initParam) == SDKError.SDKERR_SUCCESS)
             {
-                var tcs = new TaskCompletionSource<bool>();
-
-                authService = CZoomSDKeDotNetWrap.Instance.GetAuthServiceWrap();
-
-                // The task completes only when authentication answers. isInitialized becomes true
-                // only on success, so a failed attempt is retried on the next call.
-                authService.Add_CB_onAuthenticationReturn(ret =>
+                authentication = new TaskCompletionSource<bool>();
+                if (authService == null)
                 {
-                    if (ret == AuthResult.AUTHRET_SUCCESS)
-                    {
-                        isInitialized = true;
-                        tcs.SetResult(true);
-                    }
-                    else
-                    {
-                        MessageBox.Show("Failed to authenticate with ZOOM Service.");
-                        tcs.SetResult(false);
-                    }
-                });
+                    authService = CZoomSDKeDotNetWrap.Instance.GetAuthServiceWrap();
 
-                // Registered here so it is added once per initialization. The context must be the
-                // Action<bool> from LoginAsync. Only LOGIN_SUCCESS and LOGIN_FAILED complete the
-                // login task; other statuses leave it waiting.
-                authService.Add_CB_onLoginRet((LOGINSTATUS status, IAccountInfo account, object context) =>
-                {
-                    if (status == LOGINSTATUS.LOGIN_SUCCESS)
+                    // The task completes only when authentication answers. isInitialized becomes true
+                    // only on success, so a failed attempt is retried on the next call.
+                    authService.Add_CB_onAuthenticationReturn(ret =>
                     {
-                        IsLoggedIn = true;
-                        ((Action<bool>)context)(true);
-                    }
-                    else if (status == LOGINSTATUS.LOGIN_FAILED)
+                        if (ret == AuthResult.AUTHRET_SUCCESS)
+                        {
+                            isInitialized = true;
+                            authentication.SetResult(true);
+                        }
+                        else
+                        {
+                            MessageBox.Show("Failed to authenticate with ZOOM Service.");
+                            authentication.SetResult(false);
+                        }
+                    });
+
+                    // Registered here so it is added once. The context must be the Action<bool> from
+                    // LoginAsync. Only LOGIN_SUCCESS and LOGIN_FAILED complete the login task; other
+                    // statuses leave it waiting.
+                    authService.Add_CB_onLoginRet((LOGINSTATUS status, IAccountInfo account, object context) =>
                     {
-                        MessageBox.Show("Invalid ZOOM user name or password.");
-                        ((Action<bool>)context)(false);
-                    }
-                });
+                        if (status == LOGINSTATUS.LOGIN_SUCCESS)
+                        {
+                            IsLoggedIn = true;
+                            ((Action<bool>)context)(true);
+                        }
+                        else if (status == LOGINSTATUS.LOGIN_FAILED)
+                        {
+                            MessageBox.Show("Invalid ZOOM user name or password.");
+                            ((Action<bool>)context)(false);
+                        }
+                    });
+                }
 
                 AuthParam authParam = new AuthParam
                 {
@@ -355,7 +360,7 @@ namespace DotCamViewer
                     appSecret = "YOUR_ZOOM_APP_SECRET",
                 };
                 authService.SDKAuth(authParam);
-                return tcs.Task;
+                return authentication.Task;
             }
 
             MessageBox.Show("Unable to initialize ZOOM application runtime.");
