@@ -114,13 +114,16 @@ namespace Slingshot
 				{
 					settingsPopup.IsOpen = false;
 
+					// With no selection, as when the camera never started and none was picked,
+					// nothing changes.
+					if (resolutionSelector.SelectedIndex < 0)
+						return;
 					// The selected index is taken to line up with ResolutionMapping's value order,
-					// the same order the Resolutions property exposes to the list box; with no
-					// selection the index is -1 and this lookup throws.
+					// the same order the Resolutions property exposes to the list box.
 					var resolution = ResolutionMapping.Select(x => x.Value).ToList()[resolutionSelector.SelectedIndex];
 					// The camera is restarted only when the height actually changes, so picking
-					// the current resolution leaves the stream running.
-					if (_camera.Format.Height != resolution)
+					// the current resolution leaves the stream running; with no camera it is started.
+					if (_camera == null || _camera.Format.Height != resolution)
 					{
 						CloseCamera();
 						StartCamera(resolution);
@@ -556,6 +559,8 @@ namespace Slingshot
 					DragDrop.DoDragDrop(this, data, DragDropEffects.Copy);
 				}
 				catch { }
+
+				drawingBitmap.Dispose();
 
 				// Remove the adorner.
 				_dragWindow.Close();
