@@ -45,7 +45,8 @@ namespace VisualPresenter
 
         private void RootBorder_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
 
         private void AnnotationButton_Click(object sender, RoutedEventArgs e)

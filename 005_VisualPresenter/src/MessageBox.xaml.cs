@@ -39,7 +39,8 @@ namespace VisualPresenter
 
         private void Border_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+                this.DragMove();
         }
 
         void SoundsEffect(string name)

@@ -45,8 +45,9 @@ namespace VisualPresenter
 				if (this.State == TriggerState.Yield)
 				{
 					var scale = 320.0 / _camera.VideoOutput.Width;
+					var frame = BitmapSourceHelper.BitmapFromSource(new TransformedBitmap(_camera.VideoOutput, new ScaleTransform(scale, scale)), false);
 					_detector.Detect(
-						BitmapSourceHelper.BitmapFromSource(new TransformedBitmap(_camera.VideoOutput, new ScaleTransform(scale, scale)), false),
+						frame,
 						() =>
 						{
 							// Detected motion starts a countdown of _countdown seconds, handled by
@@ -54,6 +55,8 @@ namespace VisualPresenter
 							State = TriggerState.Countingdown;
 							Tick = (int)_countdown.TotalSeconds;
 						});
+					// The detector keeps its own grayscale copy, so the frame is released here.
+					frame.Dispose();
 				}
 			};
 			_timer2 = new DispatcherTimer

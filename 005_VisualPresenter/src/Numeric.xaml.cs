@@ -139,8 +139,10 @@ namespace VisualPresenter
             }
 
             // Writing back updates the bound text, so an out-of-range entry is replaced by the
-            // clamped number.
+            // clamped number; when Value already held that number the text is replaced here.
             this.Value = val;
+            if (((TextBox)sender).Text.Length > 0 && ((TextBox)sender).Text != val.ToString())
+                ((TextBox)sender).Text = val.ToString();
         }
 
         private void OnValueChanged()

@@ -140,8 +140,11 @@ namespace VisualPresenter
                 val = this.MinValue;
             }
 
-            // Setting Value pushes the clamped number back into the box through the binding.
+            // Setting Value pushes the clamped number back into the box through the binding; when
+            // Value already held that number the text is replaced here.
             this.Value = val;
+            if (((TextBox)sender).Text.Length > 0 && ((TextBox)sender).Text != val.ToString())
+                ((TextBox)sender).Text = val.ToString();
         }
 
         private void OnValueChanged()

@@ -22,6 +22,7 @@ namespace VisualPresenter
     public class ZoomAppController : ViewModelBase
     {
         bool isInitialized = false;
+        TaskCompletionSource<bool> authentication;
         bool isHost = false;
 
         IAuthServiceDotNetWrap authService;
@@ -132,12 +133,12 @@ namespace VisualPresenter
         }
 
         /// <summary>
-        /// Leaves any meeting and signs out before SDK cleanup; nothing happens if the SDK never
-        /// initialized.
+        /// Leaves any meeting and signs out before SDK cleanup, also after a failed authentication;
+        /// nothing happens if the SDK never initialized.
         /// </summary>
         public void Cleanup()
         {
-            if (isInitialized)
+            if (authService != null)
             {
                 Logout();
                 CZoomSDKeDotNetWrap.Instance.CleanUp();
@@ -307,7 +308,7 @@ namespace VisualPresenter
                             Id = FormatMeetingId(uid),
                             Topic = (itemInfo as IQueryMeetingItemMeetingOptionHelperDotNetWrap).GetMeetingTopic(),
                             Time = time.Value.ToLocalTime().ToString("MM/dd/yyyy hh:mm tt"),
-                            IsActive = time > DateTime.Now,
+                            IsActive = time.Value.ToLocalTime() > DateTime.Now,
                         });
                     }
                 }
@@ -409,7 +410,8 @@ namespace VisualPresenter
 
         /// <summary>
         /// Completes when SDK authentication reports back; isInitialized is set only on success, so
-        /// a failure retries full initialization next time.
+        /// a failure asks for authentication again next time. The SDK is initialized and the
+        /// callbacks registered once.
         /// </summary>
         Task<bool> InitializeAsync()
         {
@@ -419,40 +421,42 @@ namespace VisualPresenter
             InitParam param = new InitParam();
             param.web_domain = "https://zoom.us";
             param.sdk_dll_path = AppDomain.CurrentDomain.BaseDirectory + "ZoomRuntime\\";
-            var initialResult = CZoomSDKeDotNetWrap.Instance.Initialize(param);
+            var initialResult = authService != null ? SDKError.SDKERR_SUCCESS : CZoomSDKeDotNetWrap.Instance.Initialize(param);
             if (initialResult == SDKError.SDKERR_SUCCESS)
             {
-                TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
-
-                authService = CZoomSDKeDotNetWrap.Instance.GetAuthServiceWrap();
-                authService.Add_CB_onAuthenticationReturn(ret =>
+                authentication = new TaskCompletionSource<bool>();
+                if (authService == null)
                 {
-                    if (ret == AuthResult.AUTHRET_SUCCESS)
+                    authService = CZoomSDKeDotNetWrap.Instance.GetAuthServiceWrap();
+                    authService.Add_CB_onAuthenticationReturn(ret =>
                     {
-                        isInitialized = true;
-                        tcs.SetResult(true);
-                    }
-                    else
-                    {
-                        MessageBox.Show("Failed to authenticate with ZOOM Service.");
-                        tcs.SetResult(false);
-                    }
-                });
+                        if (ret == AuthResult.AUTHRET_SUCCESS)
+                        {
+                            isInitialized = true;
+                            authentication.SetResult(true);
+                        }
+                        else
+                        {
+                            MessageBox.Show("Failed to authenticate with ZOOM Service.");
+                            authentication.SetResult(false);
+                        }
+                    });
 
-                // Other login states, such as in-progress, leave the task pending.
-                authService.Add_CB_onLoginRet((LOGINSTATUS status, IAccountInfo account, Object context) =>
-                {
-                    if (status == LOGINSTATUS.LOGIN_SUCCESS)
+                    // Other login states, such as in-progress, leave the task pending.
+                    authService.Add_CB_onLoginRet((LOGINSTATUS status, IAccountInfo account, Object context) =>
                     {
-                        this.IsLoggedIn = true;
-                        ((Action<bool>)context)(true);
-                    }
-                    else if (status == LOGINSTATUS.LOGIN_FAILED)
-                    {
-                        MessageBox.Show("Invalid ZOOM user name or password.");
-                        ((Action<bool>)context)(false);
-                    }
-                });
+                        if (status == LOGINSTATUS.LOGIN_SUCCESS)
+                        {
+                            this.IsLoggedIn = true;
+                            ((Action<bool>)context)(true);
+                        }
+                        else if (status == LOGINSTATUS.LOGIN_FAILED)
+                        {
+                            MessageBox.Show("Invalid ZOOM user name or password.");
+                            ((Action<bool>)context)(false);
+                        }
+                    });
+                }
 
                 var authParam = new AuthParam();
                 authParam.appKey = "YOUR_ZOOM_SDK_APP_KEY";
@@ -460,7 +464,7 @@ namespace VisualPresenter
 
                 authService.SDKAuth(authParam);
 
-                return tcs.Task; ;
+                return authentication.Task; ;
             }
             else
             {

@@ -179,7 +179,8 @@ namespace VisualPresenter
 
 				if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
 				{
-					stream = BitmapSourceHelper.MakeMetafileStream(BitmapSourceHelper.BitmapFromSource(content.LoadImageFile(), false));
+					using (var bitmap = BitmapSourceHelper.BitmapFromSource(content.LoadImageFile(), false))
+						stream = BitmapSourceHelper.MakeMetafileStream(bitmap);
 					dataObject = new DataObject(DataFormats.EnhancedMetafile, stream);
 				}
 				else
