@@ -98,7 +98,7 @@ namespace Slingshot
 
 		public System.Windows.Input.ICommand ClipboardCommand
 		{
-			get { return new RelayCommand(p => this.CopyToClipboard()); }
+			get { return new RelayCommand(p => this.CopyToClipboard(), p => _camera != null); }
 		}
 
 		public System.Windows.Input.ICommand OpenSettingsCommand
@@ -134,7 +134,7 @@ namespace Slingshot
 
 		public System.Windows.Input.ICommand RecordingCommand
 		{
-			get { return new RelayCommand(p => this.StartRecording()); }
+			get { return new RelayCommand(p => this.StartRecording(), p => _camera != null); }
 		}
 
 		public System.Windows.Input.ICommand StopCommand
