@@ -79,7 +79,7 @@ namespace Annotator
         {
             PolyQuadraticBezierSegment polyline = new PolyQuadraticBezierSegment() { IsStroked = true, IsSmoothJoin = true };
             _stroke = new PathGeometry(new PathFigure[] { new PathFigure(location, new PathSegment[] { polyline }, false) });
-            _points = new Point[3];
+            _points = new Point[2];
             _count = 0;
         }
         protected override bool InternalContinueDrawing(Point location)
@@ -91,10 +91,10 @@ namespace Annotator
             {
                 // Example: inputs (0,0) and (4,2) add control (0,0) and end (2,1); (4,2) is then
                 // kept as the next control point.
-                _points[2] = new Point((_points[0].X + _points[1].X) / 2, (_points[0].Y + _points[1].Y) / 2);
+                Point end = new Point((_points[0].X + _points[1].X) / 2, (_points[0].Y + _points[1].Y) / 2);
                 PolyQuadraticBezierSegment polyline = (PolyQuadraticBezierSegment)_stroke.Figures[0].Segments[0];
                 polyline.Points.Add(_points[0]);
-                polyline.Points.Add(_points[2]);
+                polyline.Points.Add(end);
                 _points[0] = _points[1];
                 _count = 1;
                 return true;
@@ -106,20 +106,10 @@ namespace Annotator
             PolyQuadraticBezierSegment polyline = (PolyQuadraticBezierSegment)_stroke.Figures[0].Segments[0];
             if (polyline.Points.Count == 0)
             {
-                // With fewer than two pending inputs, the end point is added as both control and
-                // end, so a click still makes one valid pair.
-                if (_count == 0 || _count == 1)
-                {
-                    polyline.Points.Add(location);
-                    polyline.Points.Add(location);
-                }
-                else
-                {
-                    polyline.Points.Add(_points[0]);
-                    Point start = _stroke.Figures[0].StartPoint;
-                    // Here the end is the midpoint between the start and the second input.
-                    polyline.Points.Add(new Point((start.X + _points[1].X) / 2, (start.Y + _points[1].Y) / 2));
-                }
+                // Until a pair is placed at most one input is pending, so the end point is added
+                // as both control and end, and a click still makes one valid pair.
+                polyline.Points.Add(location);
+                polyline.Points.Add(location);
             }
         }
 

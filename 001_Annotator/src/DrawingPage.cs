@@ -163,7 +163,8 @@ namespace Annotator
 
             public override Type BindToType(string assemblyName, string typeName)
             {
-                var type = Allowed.FirstOrDefault(x => x.FullName == typeName && x.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+                string assembly = new AssemblyName(assemblyName).Name;
+                var type = Allowed.FirstOrDefault(x => x.FullName == typeName && x.Assembly.GetName().Name == assembly);
                 if (type == null)
                     throw new SerializationException("Unexpected type in page file: " + typeName);
                 return type;
