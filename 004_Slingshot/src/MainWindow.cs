@@ -618,31 +618,31 @@ namespace Slingshot
 		/// <returns></returns>
 		private MemoryStream MakeMetafileStream(System.Drawing.Bitmap image)
 		{
-			System.Drawing.Graphics skia = null;
+			System.Drawing.Graphics graphics = null;
 			System.Drawing.Imaging.Metafile mf = null;
 			var ms = new MemoryStream();
 			try
 			{
 				// Use device from image to initialize the metafile.
-				using (skia = System.Drawing.Graphics.FromImage(image))
+				using (graphics = System.Drawing.Graphics.FromImage(image))
 				{
 					// The metafile borrows the bitmap's device context only for its reference
 					// resolution, so the HDC is released right after construction.
-					var hdc = skia.GetHdc();
+					var hdc = graphics.GetHdc();
 					mf = new System.Drawing.Imaging.Metafile(ms, hdc);
-					skia.ReleaseHdc(hdc);
+					graphics.ReleaseHdc(hdc);
 				}
 
 				// Copy bitmap content to metafile via device context.
-				using (skia = System.Drawing.Graphics.FromImage(mf))
+				using (graphics = System.Drawing.Graphics.FromImage(mf))
 				{
-					skia.DrawImage(image, 0, 0);
+					graphics.DrawImage(image, 0, 0);
 				}
 			}
 			finally
 			{
-				if (skia != null)
-					skia.Dispose();
+				if (graphics != null)
+					graphics.Dispose();
 				// Disposing the metafile completes its recording into the stream before the stream
 				// is returned.
 				if (mf != null)
