@@ -24,7 +24,7 @@ namespace Slingshot
 	/// </summary>
 	public partial class MainWindow : Window
 	{
-		// Maps VideoAttributes height to resolution string.
+		// Maps VideoFormat height to resolution string.
 		Dictionary<string, int> ResolutionMapping = new Dictionary<string, int>
 		{
 			{ "1080P HD", 1080 }, { "720P HD", 720 },
