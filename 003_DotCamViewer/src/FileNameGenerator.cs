@@ -36,7 +36,7 @@ namespace DotCamViewer
     /// </summary>
     public string Generate(string ext)
     {
-      return Path.Combine(Path.Combine(this._rootFolder, this._folderName), string.Format("{0}{1}.{2}", (object) this._prefix, (object) this.GetNextIndex().ToString("D4"), (object) ext));
+      return Path.Combine(Path.Combine(this._rootFolder, this._folderName), string.Format("{0}{1}.{2}", this._prefix, this.GetNextIndex().ToString("D4"), ext));
     }
 
     /// <summary>
@@ -46,13 +46,11 @@ namespace DotCamViewer
     private int GetNextIndex()
     {
       int result = 0;
-      string path1 = Path.Combine(Path.Combine(this._rootFolder, this._folderName), "Index.Dat");
-      if (File.Exists(path1))
-        int.TryParse(File.ReadAllText(path1), out result);
-      string path2 = path1;
-      int num = result + 1;
-      result = num;
-      File.WriteAllText(path2, num.ToString());
+      string path = Path.Combine(Path.Combine(this._rootFolder, this._folderName), "Index.Dat");
+      if (File.Exists(path))
+        int.TryParse(File.ReadAllText(path), out result);
+      ++result;
+      File.WriteAllText(path, result.ToString());
       return result;
     }
   }
