@@ -181,7 +181,7 @@ namespace DotCamViewer
     {
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (AppConfig));
       using (StreamWriter streamWriter = new StreamWriter(this._configFile))
-        xmlSerializer.Serialize((TextWriter) streamWriter, (object) this);
+        xmlSerializer.Serialize(streamWriter, this);
     }
 
     /// <summary>
@@ -206,9 +206,9 @@ namespace DotCamViewer
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (AppConfig));
       using (MemoryStream memoryStream = new MemoryStream())
       {
-        xmlSerializer.Serialize((Stream) memoryStream, (object) this);
+        xmlSerializer.Serialize(memoryStream, this);
         memoryStream.Position = 0L;
-        AppConfig appConfig = (AppConfig) xmlSerializer.Deserialize((Stream) memoryStream);
+        AppConfig appConfig = (AppConfig) xmlSerializer.Deserialize(memoryStream);
         appConfig._configFile = this._configFile;
         return appConfig;
       }
@@ -224,13 +224,13 @@ namespace DotCamViewer
       {
         using (StreamReader streamReader = new StreamReader(configFile))
         {
-          AppConfig appConfig = (AppConfig) new XmlSerializer(typeof (AppConfig)).Deserialize((TextReader) streamReader);
+          AppConfig appConfig = (AppConfig) new XmlSerializer(typeof (AppConfig)).Deserialize(streamReader);
           appConfig._configFile = configFile;
           if (appConfig.WaterMark == "0001")
             return appConfig;
         }
       }
-      return (AppConfig) null;
+      return null;
     }
 
     /// <summary>

@@ -57,7 +57,7 @@ namespace DotCamViewer
       // so the camera gets one write either way. Nothing is sent when SetField reports no change.
       set
       {
-        if (!this.SetField<int>(ref this._propValue.Current, value, nameof (CurrentValue)))
+        if (!this.SetField(ref this._propValue.Current, value, nameof (CurrentValue)))
           return;
         if (this.IsAuto)
           this.IsAuto = false;
@@ -78,7 +78,7 @@ namespace DotCamViewer
         // stores a value and sends it.
         if (this._propValue.IsAuto.GetValueOrDefault(false) == value)
           return;
-        this._propValue.IsAuto = new bool?(value);
+        this._propValue.IsAuto = value;
         this.NotifyPropertyChanged(nameof (IsAuto));
         this.UpdateProperty(this._camera, this._propValue);
       }
@@ -92,10 +92,10 @@ namespace DotCamViewer
     {
       get
       {
-        return (ICommand) new RelayCommand((System.Action<object>) (p =>
+        return new RelayCommand(p =>
         {
           this.CurrentValue = this._propValue.DefaultValue;
-        }));
+        });
       }
     }
 

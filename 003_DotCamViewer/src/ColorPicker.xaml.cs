@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -12,7 +11,7 @@ namespace DotCamViewer
     /// Whenever Config is replaced, from outside or by InvalidateConfig, the selections are synced
     /// and only the option groups that fit the config type are shown.
     /// </summary>
-    public static readonly DependencyProperty ConfigProperty = DependencyProperty.Register(nameof (Config), typeof (DrawingConfig), typeof (ColorPicker), (PropertyMetadata) new FrameworkPropertyMetadata((object) null, (PropertyChangedCallback) ((o, e) => ((ColorPicker) o).OnConfigChanged(e.NewValue as DrawingConfig))));
+    public static readonly DependencyProperty ConfigProperty = DependencyProperty.Register(nameof (Config), typeof (DrawingConfig), typeof (ColorPicker), new FrameworkPropertyMetadata(null, (o, e) => ((ColorPicker) o).OnConfigChanged(e.NewValue as DrawingConfig)));
 
     public DrawingConfig Config
     {
@@ -22,14 +21,14 @@ namespace DotCamViewer
       }
       set
       {
-        this.SetValue(ColorPicker.ConfigProperty, (object) value);
+        this.SetValue(ColorPicker.ConfigProperty, value);
       }
     }
 
     public ColorPicker()
     {
       this.InitializeComponent();
-      this.colorItems.ItemsSource = (IEnumerable) new Color[7]
+      this.colorItems.ItemsSource = new Color[7]
       {
         Colors.Red,
         Colors.LimeGreen,
@@ -41,8 +40,8 @@ namespace DotCamViewer
       };
       // Each list starts on its first item, so SelectedItem has a value before any config arrives.
       this.colorItems.SelectedIndex = 0;
-      this.colorItems.SelectionChanged += (SelectionChangedEventHandler) ((s, e) => this.InvalidateConfig());
-      this.thicknessItems.ItemsSource = (IEnumerable) new double[7]
+      this.colorItems.SelectionChanged += (s, e) => this.InvalidateConfig();
+      this.thicknessItems.ItemsSource = new double[7]
       {
         2.0,
         3.0,
@@ -53,10 +52,10 @@ namespace DotCamViewer
         13.0
       };
       this.thicknessItems.SelectedIndex = 0;
-      this.thicknessItems.SelectionChanged += (SelectionChangedEventHandler) ((s, e) => this.InvalidateConfig());
-      this.isFillCheckBox.Checked += (RoutedEventHandler) ((s, e) => this.InvalidateConfig());
-      this.isFillCheckBox.Unchecked += (RoutedEventHandler) ((s, e) => this.InvalidateConfig());
-      this.fontSizeItems.ItemsSource = (IEnumerable) new int[7]
+      this.thicknessItems.SelectionChanged += (s, e) => this.InvalidateConfig();
+      this.isFillCheckBox.Checked += (s, e) => this.InvalidateConfig();
+      this.isFillCheckBox.Unchecked += (s, e) => this.InvalidateConfig();
+      this.fontSizeItems.ItemsSource = new int[7]
       {
         18,
         24,
@@ -67,7 +66,7 @@ namespace DotCamViewer
         96
       };
       this.fontSizeItems.SelectedIndex = 0;
-      this.fontSizeItems.SelectionChanged += (SelectionChangedEventHandler) ((s, e) => this.InvalidateConfig());
+      this.fontSizeItems.SelectionChanged += (s, e) => this.InvalidateConfig();
     }
 
     private void OnConfigChanged(DrawingConfig config)
@@ -76,12 +75,12 @@ namespace DotCamViewer
         return;
       // SelectedItem matches by value, so the config's colour, thickness and size are expected to
       // be among the items listed above.
-      this.colorItems.SelectedItem = (object) config.PenColor;
-      this.thicknessItems.SelectedItem = (object) config.PenThickness;
-      this.isFillCheckBox.IsChecked = new bool?(config.IsFill);
+      this.colorItems.SelectedItem = config.PenColor;
+      this.thicknessItems.SelectedItem = config.PenThickness;
+      this.isFillCheckBox.IsChecked = config.IsFill;
       // FontSize is a double but the list holds ints, so it is cast to find the matching item. For
       // example, 36.0 selects 36.
-      this.fontSizeItems.SelectedItem = (object) (int) config.FontSize;
+      this.fontSizeItems.SelectedItem = (int) config.FontSize;
       this.penOptions.Visibility = config is PenConfig || config is AutoShapeConfig ? Visibility.Visible : Visibility.Collapsed;
       this.shapeOptions.Visibility = config is AutoShapeConfig ? Visibility.Visible : Visibility.Collapsed;
       this.textOptions.Visibility = config is TextInputConfig ? Visibility.Visible : Visibility.Collapsed;
@@ -100,7 +99,7 @@ namespace DotCamViewer
       drawingConfig.PenColor = (Color) this.colorItems.SelectedItem;
       drawingConfig.PenThickness = (double) this.thicknessItems.SelectedItem;
       drawingConfig.IsFill = this.isFillCheckBox.IsChecked.GetValueOrDefault();
-      drawingConfig.FontSize = (double) (int) this.fontSizeItems.SelectedItem;
+      drawingConfig.FontSize = (int) this.fontSizeItems.SelectedItem;
       this.Config = drawingConfig;
     }
   }

@@ -93,7 +93,7 @@ namespace DotCamViewer
       if (!Directory.Exists(path))
         Directory.CreateDirectory(path);
       // Returns bare names, without folder or extension. For example, Img0007.jpg becomes Img0007.
-      return ((IEnumerable<string>) Directory.GetFiles(path, searchPattern)).Select<string, string>((Func<string, string>) (x => Path.GetFileNameWithoutExtension(x))).ToArray<string>();
+      return Directory.GetFiles(path, searchPattern).Select(x => Path.GetFileNameWithoutExtension(x)).ToArray();
     }
 
     private static void Initialize(AppConfig config)
