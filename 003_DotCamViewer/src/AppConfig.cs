@@ -186,8 +186,8 @@ namespace DotCamViewer
 
     /// <summary>
     /// The newest entry goes first and the list is capped at 20 by dropping the one pushed to index
-    /// 20. Duplicates are kept. Every call writes the file. Of the code shown, only Default assigns
-    /// the list.
+    /// 20. Duplicates are kept. Every call writes the file. The list comes from Default or from the
+    /// loaded file.
     /// </summary>
     public void AddRecentDocument(string filePath)
     {
@@ -226,7 +226,7 @@ namespace DotCamViewer
         {
           AppConfig appConfig = (AppConfig) new XmlSerializer(typeof (AppConfig)).Deserialize(streamReader);
           appConfig._configFile = configFile;
-          if (appConfig.WaterMark == "0001")
+          if (appConfig.WaterMark == CurrentWaterMark)
             return appConfig;
         }
       }
@@ -242,7 +242,7 @@ namespace DotCamViewer
       return new AppConfig()
       {
         _configFile = configFile,
-        WaterMark = "0001",
+        WaterMark = CurrentWaterMark,
         Resolution = 720,
         VideoFormat = 0,
         FlickerRemoval = 0,
