@@ -49,7 +49,7 @@ namespace DotCamViewer
             };
             // Runs after the base constructor, so the base ContextMenu is already there to insert
             // into.
-            AddContentMenu();
+            AddContextMenu();
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace DotCamViewer
             ResetTransform(new MatrixTransform(m));
         }
 
-        private void AddContentMenu()
+        private void AddContextMenu()
         {
             MenuItem copy = new MenuItem()
             {
