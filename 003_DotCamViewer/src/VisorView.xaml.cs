@@ -23,12 +23,12 @@ namespace DotCamViewer
             transform.Y = 0;
         }
 
-        private Vector _delta0;
+        private Vector _lastTotal;
 
         private void Thumb_DragStarted(object sender, DragStartedEventArgs e)
         {
             // Each drag starts its running total from zero.
-            _delta0 = default(Vector);
+            _lastTotal = default(Vector);
         }
 
         private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
@@ -36,9 +36,9 @@ namespace DotCamViewer
             var transform = (cover.RenderTransform as TranslateTransform);
             // The thumb itself never moves, so each change counts from drag start. Subtracting the
             // last total applies only the new step: totals 5 then 12 move 5, then 7.
-            transform.X += e.HorizontalChange - _delta0.X;
-            transform.Y += e.VerticalChange - _delta0.Y;
-            _delta0 = new Vector(e.HorizontalChange, e.VerticalChange);
+            transform.X += e.HorizontalChange - _lastTotal.X;
+            transform.Y += e.VerticalChange - _lastTotal.Y;
+            _lastTotal = new Vector(e.HorizontalChange, e.VerticalChange);
         }
 
         private void Cover_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
