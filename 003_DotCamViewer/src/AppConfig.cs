@@ -181,13 +181,13 @@ namespace DotCamViewer
     {
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (AppConfig));
       using (StreamWriter streamWriter = new StreamWriter(this._configFile))
-        xmlSerializer.Serialize((TextWriter) streamWriter, (object) this);
+        xmlSerializer.Serialize(streamWriter, this);
     }
 
     /// <summary>
     /// The newest entry goes first and the list is capped at 20 by dropping the one pushed to index
-    /// 20. Duplicates are kept. Every call writes the file. Of the code shown, only Default assigns
-    /// the list.
+    /// 20. Duplicates are kept. Every call writes the file. The list comes from Default or from the
+    /// loaded file.
     /// </summary>
     public void AddRecentDocument(string filePath)
     {
@@ -206,9 +206,9 @@ namespace DotCamViewer
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (AppConfig));
       using (MemoryStream memoryStream = new MemoryStream())
       {
-        xmlSerializer.Serialize((Stream) memoryStream, (object) this);
+        xmlSerializer.Serialize(memoryStream, this);
         memoryStream.Position = 0L;
-        AppConfig appConfig = (AppConfig) xmlSerializer.Deserialize((Stream) memoryStream);
+        AppConfig appConfig = (AppConfig) xmlSerializer.Deserialize(memoryStream);
         appConfig._configFile = this._configFile;
         return appConfig;
       }
@@ -224,13 +224,13 @@ namespace DotCamViewer
       {
         using (StreamReader streamReader = new StreamReader(configFile))
         {
-          AppConfig appConfig = (AppConfig) new XmlSerializer(typeof (AppConfig)).Deserialize((TextReader) streamReader);
+          AppConfig appConfig = (AppConfig) new XmlSerializer(typeof (AppConfig)).Deserialize(streamReader);
           appConfig._configFile = configFile;
-          if (appConfig.WaterMark == "0001")
+          if (appConfig.WaterMark == CurrentWaterMark)
             return appConfig;
         }
       }
-      return (AppConfig) null;
+      return null;
     }
 
     /// <summary>
@@ -242,7 +242,7 @@ namespace DotCamViewer
       return new AppConfig()
       {
         _configFile = configFile,
-        WaterMark = "0001",
+        WaterMark = CurrentWaterMark,
         Resolution = 720,
         VideoFormat = 0,
         FlickerRemoval = 0,
