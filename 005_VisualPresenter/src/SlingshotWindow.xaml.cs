@@ -13,7 +13,7 @@ using System.Drawing.Imaging;
 namespace VisualPresenter
 {
 	/// <summary>
-	/// Interaction logic for slingshot.xaml
+	/// Interaction logic for SlingshotWindow.xaml
 	/// </summary>
 	public partial class SlingshotWindow : Window
 	{
