@@ -90,7 +90,7 @@ namespace VisualPresenter
 			archiveLayout.BeginAnimation(Grid.MarginProperty, this.LayoutAnimator(0.0));
 		}
 
-		private void HideArchveButton_Click(object sender, RoutedEventArgs e)
+		private void HideArchiveButton_Click(object sender, RoutedEventArgs e)
 		{
 			archiveLayout.BeginAnimation(Grid.MarginProperty, this.LayoutAnimator(-this.archiveLayout.RenderSize.Height));
 		}

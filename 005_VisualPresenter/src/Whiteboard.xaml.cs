@@ -74,7 +74,7 @@ namespace VisualPresenter
             writingPadControls.ItemsSource = new[] { _primaryController, _secondaryController };
 
             // Closing the popup by any means, not only Continue, shows the second pad.
-            optionPopup.Closed += delegate { ShowSeconaryWritingPad(); };
+            optionPopup.Closed += delegate { ShowSecondaryWritingPad(); };
 
             SizeChanged += ViewSizeChanged;
         }
@@ -206,19 +206,19 @@ namespace VisualPresenter
 
         private void WritingPadView_Loaded(object sender, RoutedEventArgs e)
         {
-            var wrtingPadView = sender as WritingPadView;
-            if (wrtingPadView.DataContext == _secondaryController)
+            var writingPadView = sender as WritingPadView;
+            if (writingPadView.DataContext == _secondaryController)
             {
                 // Gives the second pad its own focus scope so each pad keeps its own focused
                 // element.
-                FocusManager.SetIsFocusScope(wrtingPadView, true);
-                _secondWritingPadView = wrtingPadView;
+                FocusManager.SetIsFocusScope(writingPadView, true);
+                _secondWritingPadView = writingPadView;
             }
         }
 
         #endregion
 
-        private void ShowSeconaryWritingPad()
+        private void ShowSecondaryWritingPad()
         {
             // Copying pages replaces the second pad's content with a copy of the primary pad's
             // pages.

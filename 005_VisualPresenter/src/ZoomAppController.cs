@@ -225,23 +225,23 @@ namespace VisualPresenter
 
         void ScheduleMeeting()
         {
-            WndPosition wndPostion = new WndPosition();
-            wndPostion.left = 300;
-            wndPostion.top = 200;
+            WndPosition wndPosition = new WndPosition();
+            wndPosition.left = 300;
+            wndPosition.top = 200;
             // Parents the SDK dialog to the main window, cut to 32 bits as HWNDDotNet needs.
-            wndPostion.hParent = new HWNDDotNet() { value = (uint)(new WindowInteropHelper(Application.Current.MainWindow).Handle) };
+            wndPosition.hParent = new HWNDDotNet() { value = (uint)(new WindowInteropHelper(Application.Current.MainWindow).Handle) };
 
-            preMeetingService.ScheduleMeeting(wndPostion);
+            preMeetingService.ScheduleMeeting(wndPosition);
         }
 
         void EditMeeting(ulong meetingId)
         {
-            WndPosition wndPostion = new WndPosition();
-            wndPostion.left = 300;
-            wndPostion.top = 200;
-            wndPostion.hParent = new HWNDDotNet() { value = (uint)(new WindowInteropHelper(Application.Current.MainWindow).Handle) };
+            WndPosition wndPosition = new WndPosition();
+            wndPosition.left = 300;
+            wndPosition.top = 200;
+            wndPosition.hParent = new HWNDDotNet() { value = (uint)(new WindowInteropHelper(Application.Current.MainWindow).Handle) };
 
-            preMeetingService.EditMeeting(wndPostion, meetingId);
+            preMeetingService.EditMeeting(wndPosition, meetingId);
         }
 
         void EndMeeting()
