@@ -29,7 +29,7 @@ namespace VisualPresenter
         /// </summary>
         public string Generate(string ext)
         {
-            var formatString = GetNextIndex().ToString("D" + 4);
+            var formatString = GetNextIndex().ToString("D4");
             var filename = $"{_prefix}{formatString}.{ext}";
 
             return Path.Combine(Path.Combine(_rootFolder, _folderName), filename);

@@ -464,7 +464,7 @@ namespace VisualPresenter
 
                 authService.SDKAuth(authParam);
 
-                return authentication.Task; ;
+                return authentication.Task;
             }
             else
             {
