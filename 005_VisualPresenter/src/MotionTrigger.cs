@@ -12,7 +12,7 @@ namespace VisualPresenter
 	{
 		MotionDetector _detector;
 		DispatcherTimer _timer;
-		DispatcherTimer _timer2;
+		DispatcherTimer _countdownTimer;
 
 		VideoCamera _camera;
 
@@ -51,7 +51,7 @@ namespace VisualPresenter
 						() =>
 						{
 							// Detected motion starts a countdown of _countdown seconds, handled by
-							// _timer2.
+							// _countdownTimer.
 							State = TriggerState.Countingdown;
 							Tick = (int)_countdown.TotalSeconds;
 						});
@@ -59,11 +59,11 @@ namespace VisualPresenter
 					frame.Dispose();
 				}
 			};
-			_timer2 = new DispatcherTimer
+			_countdownTimer = new DispatcherTimer
 			{
 				Interval = TimeSpan.FromSeconds(1),
 			};
-			_timer2.Tick += (s, e) =>
+			_countdownTimer.Tick += (s, e) =>
 			{
 				if (State == TriggerState.Countingdown)
 				{
@@ -85,13 +85,13 @@ namespace VisualPresenter
 			State = TriggerState.Yield;
 			Counter = 0;
 			_timer.Start();
-			_timer2.Start();
+			_countdownTimer.Start();
 		}
 
 		public override void Stop()
 		{
 			_timer.Stop();
-			_timer2.Stop();
+			_countdownTimer.Stop();
 			_onStopped();
 		}
 

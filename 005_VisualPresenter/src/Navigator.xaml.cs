@@ -60,10 +60,10 @@ namespace VisualPresenter
         /// <param name="e">事件参数。</param>
         private void Viewport_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            var dat = (VideoViewer)this.DataContext;
+            var videoViewer = (VideoViewer)this.DataContext;
             // One notch up scales by 1.07, one down by 0.93; up then down leaves 0.9951 of the
             // start.
-            dat.ZoomScale *= e.Delta > 0 ? 1.07 : 0.93;
+            videoViewer.ZoomScale *= e.Delta > 0 ? 1.07 : 0.93;
         }
     }
 }
