@@ -166,7 +166,7 @@ namespace Annotator
                 case CanvasDrawingMode.EraseByPoint:
                     var eraser1 = new Rectangle()
                     {
-                        Width = 40, Height = 55, RadiusX = 7, RadiusY = 7,
+                        Width = EraseTool.EraserWidth, Height = EraseTool.EraserHeight, RadiusX = 7, RadiusY = 7,
                         Stroke = new SolidColorBrush(Colors.DimGray),
                         Fill = new SolidColorBrush(Colors.LightGray),
                         SnapsToDevicePixels = true,
@@ -176,7 +176,7 @@ namespace Annotator
                 case CanvasDrawingMode.EraseByObject:
                     var logo1 = new Rectangle()
                     {
-                        Width = 40, Height = 55, RadiusX = 7, RadiusY = 7,
+                        Width = EraseTool.EraserWidth, Height = EraseTool.EraserHeight, RadiusX = 7, RadiusY = 7,
                         Stroke = new SolidColorBrush(Colors.DimGray),
                         Fill = new SolidColorBrush(Colors.LightGray),
                         SnapsToDevicePixels = true,

@@ -84,7 +84,7 @@ namespace Annotator
         public override bool ContinueDrawing(Point position)
         {
             bool modified = false;
-            Rect cutout = new Rect(position.X - 20, position.Y - 27, 40, 55);
+            Rect cutout = new Rect(position.X - 20, position.Y - 27, EraserWidth, EraserHeight);
             foreach (var element in _elements.ToArray())
             {
                 List<IDrawingElement> newElements = _byPoints && element is CommonStroke ? ((CommonStroke)element).EraseByPoints(cutout) : element.Erase(cutout);
