@@ -98,8 +98,8 @@ namespace Annotator
             if (_geometry.Bounds.IntersectsWith(cutout))
             {
                 RectangleGeometry rect = new RectangleGeometry(cutout);
-                PathGeometry widened = Geometry.Combine(_geometry, rect, GeometryCombineMode.Intersect, null);
-                if (widened.Figures.Count > 0)
+                PathGeometry intersected = Geometry.Combine(_geometry, rect, GeometryCombineMode.Intersect, null);
+                if (intersected.Figures.Count > 0)
                 {
                     return new List<IDrawingElement>();
                 }
