@@ -119,7 +119,7 @@ namespace Annotator
         /// Clicking the bar jumps the value so the thumb is centred under the pointer, then keeps
         /// dragging from that point with the mouse captured by the thumb.
         /// </summary>
-        private void Rectangle_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Bar_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             if(thumb.CaptureMouse())
             {
