@@ -124,8 +124,8 @@ namespace Annotator
             if(thumb.CaptureMouse())
             {
                 _p0 = e.GetPosition(this);
-                var ll = Minimum + (_p0.X - bar.Margin.Left - thumb.RenderSize.Width/2) * (Maximum - Minimum) / (bar.RenderSize.Width - thumb.RenderSize.Width);
-                _initValue = Value = InRange(ll, _minimum, _maximum);
+                var value = Minimum + (_p0.X - bar.Margin.Left - thumb.RenderSize.Width/2) * (Maximum - Minimum) / (bar.RenderSize.Width - thumb.RenderSize.Width);
+                _initValue = Value = InRange(value, _minimum, _maximum);
                 _dragging = true;
                 e.Handled = true;
             }
