@@ -119,13 +119,13 @@ namespace Annotator
         /// Clicking the bar jumps the value so the thumb is centred under the pointer, then keeps
         /// dragging from that point with the mouse captured by the thumb.
         /// </summary>
-        private void Rectangle_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Bar_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             if(thumb.CaptureMouse())
             {
                 _p0 = e.GetPosition(this);
-                var ll = Minimum + (_p0.X - bar.Margin.Left - thumb.RenderSize.Width/2) * (Maximum - Minimum) / (bar.RenderSize.Width - thumb.RenderSize.Width);
-                _initValue = Value = InRange(ll, _minimum, _maximum);
+                var value = Minimum + (_p0.X - bar.Margin.Left - thumb.RenderSize.Width/2) * (Maximum - Minimum) / (bar.RenderSize.Width - thumb.RenderSize.Width);
+                _initValue = Value = InRange(value, _minimum, _maximum);
                 _dragging = true;
                 e.Handled = true;
             }
