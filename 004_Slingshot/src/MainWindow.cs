@@ -528,7 +528,7 @@ namespace Slingshot
 			{
 				// Capture the current video output.
 				var bitmap = CaptureVideoFrame();
-				var drawingBitmap = BitmapFromSource(bitmap);
+				var drawingBitmap = BitmapSourceHelper.BitmapFromSource(bitmap, false);
 
 				DataObject data;
 				string filename = null;
@@ -536,7 +536,7 @@ namespace Slingshot
 				{
 					// LibreOffice Writer and Impress handle metafiles... pasting Jpeg file returns degraded image.
 					data = new DataObject(DataFormats.EnhancedMetafile, 
-						MakeMetafileStream(drawingBitmap));
+						BitmapSourceHelper.MakeMetafileStream(drawingBitmap));
 				}
 				else
 				{
@@ -581,75 +581,6 @@ namespace Slingshot
 		{
 			if (_dragWindow != null)
 				_dragWindow.FollowCursor();
-		}
-
-		/// <summary>
-		/// Convert from Windows Imaging API to System Drawing API bitmap types.
-		/// </summary>
-		/// <param name="bitmapsource"></param>
-		/// <returns></returns>
-		public System.Drawing.Bitmap BitmapFromSource(BitmapSource bitmapSource)
-		{
-			var convertedBitmap = new FormatConvertedBitmap();
-			convertedBitmap.BeginInit();
-			convertedBitmap.Source = bitmapSource;
-			// Bgra32 matches the byte layout of Format32bppArgb in memory, so pixels can be copied
-			// straight across with no per-pixel conversion.
-			convertedBitmap.DestinationFormat = PixelFormats.Bgra32;
-			convertedBitmap.EndInit();
-
-			var bitmap = new System.Drawing.Bitmap(convertedBitmap.PixelWidth, convertedBitmap.PixelHeight,
-				System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			var data = bitmap.LockBits(
-				new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size),
-				System.Drawing.Imaging.ImageLockMode.WriteOnly,
-				System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			// Copying uses the destination stride, since System.Drawing may pad each row.
-			convertedBitmap.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
-			bitmap.UnlockBits(data);
-
-			return bitmap;
-		}
-
-		/// <summary>
-		/// Create stream contain enhanced metafile for given bitmap content.
-		/// </summary>
-		/// <param name="image"></param>
-		/// <returns></returns>
-		private MemoryStream MakeMetafileStream(System.Drawing.Bitmap image)
-		{
-			System.Drawing.Graphics graphics = null;
-			System.Drawing.Imaging.Metafile mf = null;
-			var ms = new MemoryStream();
-			try
-			{
-				// Use device from image to initialize the metafile.
-				using (graphics = System.Drawing.Graphics.FromImage(image))
-				{
-					// The metafile borrows the bitmap's device context only for its reference
-					// resolution, so the HDC is released right after construction.
-					var hdc = graphics.GetHdc();
-					mf = new System.Drawing.Imaging.Metafile(ms, hdc);
-					graphics.ReleaseHdc(hdc);
-				}
-
-				// Copy bitmap content to metafile via device context.
-				using (graphics = System.Drawing.Graphics.FromImage(mf))
-				{
-					graphics.DrawImage(image, 0, 0);
-				}
-			}
-			finally
-			{
-				if (graphics != null)
-					graphics.Dispose();
-				// Disposing the metafile completes its recording into the stream before the stream
-				// is returned.
-				if (mf != null)
-					mf.Dispose();
-			}
-			// The stream is handed back still open and positioned at its end; the caller owns it.
-			return ms;
 		}
 		#endregion
 	}
